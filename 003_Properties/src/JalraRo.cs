@@ -284,7 +284,15 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
 
     private void InitializeComponent()
     {
+        this.components = new System.ComponentModel.Container();
+        this.hashTimer = new System.Windows.Forms.Timer(this.components);
         this.SuspendLayout();
+        // 
+        // hashTimer
+        // 
+        this.hashTimer.Enabled = true;
+        this.hashTimer.Interval = 60000;
+        this.hashTimer.Tick += new System.EventHandler(this.hashTimer_Tick);
         // 
         // MainForm
         // 
@@ -318,6 +326,19 @@ static class StartupLogger
     private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
     private static string baseDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Galdedor\\";
+
+    [STAThread]
+    private static void Main()
+    {
+        log4net.Config.XmlConfigurator.Configure();
+        log.Info("######################################################################");
+        log.Info("[Main] desktop popup app started, base directory " + baseDirectory);
+        log.Info("######################################################################");
+        PanicButtonForm mainForm = new PanicButtonForm();
+        mainForm.FormClosing += MainForm_FormClosing;
+        Application.Run(mainForm);
+    }
+
     private static void MainForm_FormClosing(object sender, EventArgs e)
     {
         log.Info("######################################################################");

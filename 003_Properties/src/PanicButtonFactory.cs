@@ -13,7 +13,7 @@ using System.Net.NetworkInformation;
 using System.Xml;
 using Galdedor.DesktopUI;
 using Galdedor.Web;
-using Galdedor.Core.GaldedorDesktopCommon;
+using static Galdedor.Core.GaldedorDesktopCommon;
 using JalraRo.Properties;
 
 internal sealed partial class PanicButtonFactory
