@@ -2,7 +2,8 @@
 """Stand-in for the Galdedor alert server, which can't be had here.
 
 Serves HTTPS on localhost, port 8443 or the first argument, with a self-signed certificate that it
-makes with openssl when cert.pem is missing (mono trusts it after `cert-sync --user cert.pem`).
+makes with openssl when cert.pem is missing (mono trusts it after `cert-sync --user cert.pem`; its
+subject names the time it was made, as mono's store files certificates by subject).
 POST /api/react activates a preset alert; GET /api/presetalerts lists the preset alerts. Requests
 are checked with HTTP basic authentication against the users of data.json: a wrong username or
 hash gets 401, and an alert whose name data.json does not hold gets 403. Every request it accepts
@@ -14,6 +15,7 @@ import os
 import ssl
 import subprocess
 import sys
+import time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 HERE = os.path.dirname(os.path.abspath(__file__))
@@ -75,7 +77,8 @@ def main():
     port = int(sys.argv[1]) if len(sys.argv) > 1 else 8443
     if not os.path.exists(CERT):
         subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-keyout", KEY,
-                        "-out", CERT, "-days", "365", "-subj", "/CN=localhost",
+                        "-out", CERT, "-days", "365",
+                        "-subj", "/CN=localhost/O=alert server stand-in %d" % time.time(),
                         "-addext", "subjectAltName=DNS:localhost"], check=True, capture_output=True)
     context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
     context.load_cert_chain(CERT, KEY)
