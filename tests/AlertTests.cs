@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using CalmeTix;
 using Galdedor.DesktopUI;
@@ -92,6 +94,16 @@ public class AlertTests
             manager.activatePanicButton("test", "Lockdown", "Lockdown", 0, "Panic Button Profile -  2");
         Assert.Equal(typeof(FormCustomMessageBox), shown);
         Assert.Equal(before + 2, TestSupport.Received().Count);
+    }
+
+    [Fact]
+    public void AddressLists_HoldOnlyTheFamiliesAskedFor()
+    {
+        foreach (string addresses in new[] { MessageMonitorCXF.GetIpAddressesString(false, true), MessageMonitorCXF.GetIpAddressesStringUsingDns(false, true) })
+            Assert.All(addresses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), a => Assert.Equal(AddressFamily.InterNetwork, IPAddress.Parse(a).AddressFamily));
+        foreach (string addresses in new[] { MessageMonitorCXF.GetIpAddressesString(true, false), MessageMonitorCXF.GetIpAddressesStringUsingDns(true, false) })
+            Assert.All(addresses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), a => Assert.Equal(AddressFamily.InterNetworkV6, IPAddress.Parse(a).AddressFamily));
+        Assert.Equal(string.Empty, MessageMonitorCXF.GetIpAddressesStringUsingDns(false, false));
     }
 
     [Fact]
