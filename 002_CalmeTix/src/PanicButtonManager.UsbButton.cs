@@ -53,8 +53,9 @@ namespace CalmeTix
                     int pressedButton = USBButton.readPressedButton();
                     if (pressedButton > 0)
                     {
+                        string itemId = "USBV2_Button_Activate_" + pressedButton.ToString();
                         log.Info("USB button " + pressedButton.ToString() + " pressed.");
-                        activatePanicButton("USBV2_Button_Activate_" + pressedButton.ToString(), string.Empty, string.Empty, pressedButton, "USBV2_Button_Activate_" + pressedButton.ToString());
+                        activatePanicButton(itemId, string.Empty, string.Empty, pressedButton, itemId);
                     }
                 }
             }
