@@ -2,10 +2,15 @@
 // this machine lacks. It grabs the shortcut on the X display instead (libX11's XGrabKey on the
 // root window) and reads the display's events on the UI thread with a Windows Forms timer. A press
 // is posted to the UI thread, as Windows posts its hotkey message, so that it is also handled
-// while a dialog that an earlier press opened is still open.
+// while a dialog that an earlier press opened is still open. A grab would also take the keys
+// released while the shortcut is held, so a press freezes the keyboard until it is read and the grab
+// is then let go: as on Windows, the focused window still gets the releases of the modifiers.
+// Windows also gives the keyboard back to a dialog when a dialog opened over it closes; a bare X
+// display has no window manager to do that, so the press does it once it has been handled.
 // Only the members that JalraRo calls are here.
 
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -49,7 +54,7 @@ namespace Liensberger
         public event EventHandler<KeyPressedEventArgs> KeyPressed;
 
         private const int KeyPress = 2;
-        private const int GrabModeAsync = 1;
+        private const int GrabModeSync = 0, GrabModeAsync = 1;
         private const uint ShiftMask = 1, LockMask = 2, ControlMask = 4, Mod1Mask = 8, Mod2Mask = 16, Mod4Mask = 64;
         // Caps Lock and Num Lock must not stop a shortcut, so each is grabbed with and without them.
         private static readonly uint[] LockMasks = { 0, LockMask, Mod2Mask, LockMask | Mod2Mask };
@@ -85,7 +90,7 @@ namespace Liensberger
             XErrorHandler previousHandler = XSetErrorHandler(RecordGrabError);
             foreach (uint lockMask in LockMasks)
             {
-                XGrabKey(display, keycode, mask | lockMask, root, true, GrabModeAsync, GrabModeAsync);
+                XGrabKey(display, keycode, mask | lockMask, root, true, GrabModeAsync, GrabModeSync);
             }
             XSync(display, false);
             XSetErrorHandler(previousHandler);
@@ -113,19 +118,37 @@ namespace Liensberger
                 while (XPending(display) > 0)
                 {
                     XNextEvent(display, xevent);
+                    if (Marshal.ReadInt32(xevent) == KeyPress)
+                    {
+                        XUngrabKeyboard(display, IntPtr.Zero);
+                    }
                     uint keyState = (uint)Marshal.ReadInt32(xevent, 8 * IntPtr.Size + 16);
                     if (Marshal.ReadInt32(xevent) == KeyPress && Marshal.ReadInt32(xevent, 8 * IntPtr.Size + 20) == keycode && KeyPressed != null)
                     {
                         ModifierKeys modifier = ((keyState & ShiftMask) != 0 ? ModifierKeys.Shift : 0) | ((keyState & ControlMask) != 0 ? ModifierKeys.Control : 0)
                             | ((keyState & Mod1Mask) != 0 ? ModifierKeys.Alt : 0) | ((keyState & Mod4Mask) != 0 ? ModifierKeys.Win : 0);
                         KeyPressedEventArgs pressed = new KeyPressedEventArgs(modifier, key);
-                        uiContext.Post(state => KeyPressed(this, pressed), null);
+                        uiContext.Post(state => RaiseKeyPressed(pressed), null);
                     }
                 }
             }
             finally
             {
                 Marshal.FreeHGlobal(xevent);
+            }
+        }
+
+        /// <summary>
+        /// Raises KeyPressed, then gives the keyboard back to the dialog that was open before, if it
+        /// still is.
+        /// </summary>
+        private void RaiseKeyPressed(KeyPressedEventArgs pressed)
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+            KeyPressed(this, pressed);
+            if (dialog != null && !dialog.IsDisposed && dialog.Visible && dialog.ActiveControl != null)
+            {
+                dialog.ActiveControl.Focus();
             }
         }
 
@@ -154,6 +177,9 @@ namespace Liensberger
 
         [DllImport("libX11")]
         private static extern int XGrabKey(IntPtr display, int keycode, uint modifiers, IntPtr grabWindow, bool ownerEvents, int pointerMode, int keyboardMode);
+
+        [DllImport("libX11")]
+        private static extern int XUngrabKeyboard(IntPtr display, IntPtr time);
 
         [DllImport("libX11")]
         private static extern int XSync(IntPtr display, bool discard);

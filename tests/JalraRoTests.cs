@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -97,6 +98,67 @@ public class JalraRoTests
         {
             form.Close();
         }
+    }
+
+    [Fact]
+    public void ShortcutPressedWhileItsDialogIsOpen_EscapeClosesBothDialogs_AndExitEndsTheMessageLoop()
+    {
+        // Only the panic form has a shortcut, one that no other test grabs.
+        TestSupport.InstallSample(sample =>
+        {
+            foreach (JToken item in sample["configuration"]["panicButtonProfiles"])
+                item["keyboardShortcut"] = "";
+            sample["configuration"]["panicForms"][0]["keyboardShortcut"] = "Ctrl+Shift+F6";
+            sample["configuration"]["presetForm"]["keyboardShortcut"] = "";
+        });
+        Action<Form, string> pressOn = (form, keys) =>
+        {
+            Point center = form.PointToScreen(new Point(form.Width / 2, form.Height / 2));
+            Process.Start("xdotool", "mousemove " + center.X + " " + center.Y + " key " + keys).WaitForExit();
+        };
+        int escapes = 0, leftOpen = 0;
+        bool stuck = false;
+        SynchronizationContext ui = new WindowsFormsSynchronizationContext();
+        ApplicationContext program = new ApplicationContext(new PanicButtonForm());
+        System.Windows.Forms.Timer escapeThenExit = new System.Windows.Forms.Timer { Interval = 1000 };
+        escapeThenExit.Tick += (sender, e) =>
+        {
+            Form[] open = Application.OpenForms.OfType<GaldedorDesktopPanicForm>().ToArray();
+            if (open.Length > 0 && escapes++ < 2)
+            {
+                pressOn(open.Last(), "Escape");
+            }
+            else if (open.Length == 0)
+            {
+                escapeThenExit.Stop();
+                // What the hash timer's Application.Restart does.
+                Application.Exit();
+            }
+            else
+            {
+                // Under mono, a dialog still open would keep Application.Exit from ending the message loop.
+                leftOpen = open.Length;
+                foreach (Form dialog in open)
+                    dialog.Close();
+            }
+        };
+        // Mono drops a quit message for a main form whose window is gone, so the watchdog lets go of it first.
+        using (new System.Threading.Timer(state => ui.Post(s => { stuck = true; program.MainForm = null; Application.Exit(); }, null), null, 30000, 5000))
+        using (escapeThenExit)
+        using (TestSupport.WhenShown<PanicButtonForm>(main => PressKeys("ctrl+shift+F6")))
+        using (TestSupport.WhenShown<GaldedorDesktopPanicForm>(dialog =>
+        {
+            // A second press while the first panic form is open opens another over it.
+            if (Application.OpenForms.OfType<GaldedorDesktopPanicForm>().Count() == 1)
+                pressOn(dialog, "ctrl+shift+F6");
+            else
+                escapeThenExit.Start();
+        }))
+        {
+            Application.Run(program);
+        }
+        Assert.Equal(0, leftOpen);
+        Assert.False(stuck);
     }
 
     [Fact]
