@@ -118,12 +118,13 @@ namespace Liensberger
                 while (XPending(display) > 0)
                 {
                     XNextEvent(display, xevent);
-                    if (Marshal.ReadInt32(xevent) == KeyPress)
+                    if (Marshal.ReadInt32(xevent) != KeyPress)
                     {
-                        XUngrabKeyboard(display, IntPtr.Zero);
+                        continue;
                     }
+                    XUngrabKeyboard(display, IntPtr.Zero);
                     uint keyState = (uint)Marshal.ReadInt32(xevent, 8 * IntPtr.Size + 16);
-                    if (Marshal.ReadInt32(xevent) == KeyPress && Marshal.ReadInt32(xevent, 8 * IntPtr.Size + 20) == keycode && KeyPressed != null)
+                    if (Marshal.ReadInt32(xevent, 8 * IntPtr.Size + 20) == keycode && KeyPressed != null)
                     {
                         ModifierKeys modifier = ((keyState & ShiftMask) != 0 ? ModifierKeys.Shift : 0) | ((keyState & ControlMask) != 0 ? ModifierKeys.Control : 0)
                             | ((keyState & Mod1Mask) != 0 ? ModifierKeys.Alt : 0) | ((keyState & Mod4Mask) != 0 ? ModifierKeys.Win : 0);
