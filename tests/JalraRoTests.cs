@@ -101,6 +101,25 @@ public class JalraRoTests
     }
 
     [Fact]
+    public void Start_WithoutAPanicButtonManager_RegistersNoProfileShortcut()
+    {
+        // Shortcuts that no other test grabs. The factory fails here, so the program has no manager.
+        TestSupport.InstallSample(sample =>
+        {
+            sample["configuration"]["panicButtonProfiles"][0]["keyboardShortcut"] = "Ctrl+Shift+F7";
+            sample["configuration"]["panicButtonProfiles"][1]["keyboardShortcut"] = "";
+            sample["configuration"]["panicForms"][0]["keyboardShortcut"] = "Ctrl+Shift+F8";
+            sample["configuration"]["presetForm"]["keyboardShortcut"] = "";
+        });
+        using (PanicButtonForm form = new PanicButtonForm())
+        {
+            form.Show();
+            Assert.Null(Field(form, "pbm"));
+            Assert.Single((IList)Field(form, "hookedKeys"));
+        }
+    }
+
+    [Fact]
     public void ShortcutPressedWhileItsDialogIsOpen_EscapeClosesBothDialogs_AndExitEndsTheMessageLoop()
     {
         // Only the panic form has a shortcut, one that no other test grabs.

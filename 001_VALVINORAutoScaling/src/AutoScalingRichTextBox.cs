@@ -199,9 +199,12 @@ namespace VALVINOR.AutoScaling
             if (Multiline == false)
             {
                 // Measure the size of the text itself
-                Size measured = CreateGraphics()
-                                    .MeasureString(Text, SelectionFont)
-                                    .ToSize();
+                Size measured;
+                using (Graphics graphics = CreateGraphics())
+                {
+                    measured = graphics.MeasureString(Text, SelectionFont)
+                                       .ToSize();
+                }
 
                 // PASS 2: Measure width for single line
                 if (measured.Width > Width)

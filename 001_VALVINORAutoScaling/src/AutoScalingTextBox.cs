@@ -105,9 +105,12 @@ namespace VALVINOR.AutoScaling
         private bool DoesScaledFontFit()
         {
             // A TextBox holds one font for all its text, so the control Font is measured.
-            var measured = CreateGraphics()
-                                .MeasureString(Text, Font)
-                                .ToSize();
+            Size measured;
+            using (var graphics = CreateGraphics())
+            {
+                measured = graphics.MeasureString(Text, Font)
+                                   .ToSize();
+            }
 
             // A shown scroll bar counts as overflow for both single-line and multi-line boxes.
             if (CanFitInTextControl())
@@ -171,10 +174,22 @@ namespace VALVINOR.AutoScaling
             SelectAll();
 
             // Create a new font
-            Font = new Font(Font.FontFamily,
-                            value,
-                            Font.Style);
+            var previousFont = _scaledFont;
+            _scaledFont = new Font(Font.FontFamily,
+                                   value,
+                                   Font.Style);
+            Font = _scaledFont;
+
+            // Dispose of the font made for the step before, unless the box still uses it; a font
+            // the box was given is never disposed here.
+            if (previousFont != null && previousFont != Font)
+                previousFont.Dispose();
         }
+
+        /// <summary>
+        /// The font that Scale_ToPointSize made last.
+        /// </summary>
+        private Font _scaledFont;
         #endregion
     }
 }

@@ -38,6 +38,7 @@ namespace VALVINOR.AutoScaling
                 // Only Height is compared, so the sample text matters only through its line
                 // height.
                 var measured = pGraphics.MeasureString("ABCDXYZ", requestedFontSize).ToSize();
+                requestedFontSize.Dispose();
 
                 // PASS 2: Measure height for single line
                 if (measured.Height > pMaxPixelHeight)

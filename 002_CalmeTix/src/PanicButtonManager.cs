@@ -3,6 +3,7 @@ using Galdedor.DesktopUI;
 using Galdedor.GUI;
 using Galdedor.Web;
 using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -545,8 +546,8 @@ namespace CalmeTix
             log.Debug("in ActivateAlert");
             //get visible client data
             contactFormJson = FormCommonCode.GetContactFormMergedJsonWithEpochTime(IsLockScreenGlobal);
-            // Every space in the JSON is removed, including spaces inside string values.
-            contactFormJson = contactFormJson.Replace(" ", string.Empty);
+            // The whitespace between the JSON's tokens is removed; spaces inside string values stay.
+            contactFormJson = string.IsNullOrEmpty(contactFormJson) ? contactFormJson : JToken.Parse(contactFormJson).ToString(Newtonsoft.Json.Formatting.None);
             if (!string.IsNullOrEmpty(contactFormJson))
             {
                 log.Debug("ActivateAlert:contactFormJson: " + contactFormJson.ToString());

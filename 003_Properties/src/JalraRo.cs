@@ -85,7 +85,8 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
 
             counter = 0;
 
-            if (Galdedor.Core.GaldedorDesktopCommon.galdedorConfigurations.configuration.panicButtonProfiles != null)
+            // A profile's shortcut sends through the panic button manager, so with none it is not registered.
+            if (pbm != null && Galdedor.Core.GaldedorDesktopCommon.galdedorConfigurations.configuration.panicButtonProfiles != null)
             {
                 IEnumerable<Galdedor.Core.PanicButtonProfile> activePanicButtonProfilesList = Galdedor.Core.GaldedorDesktopCommon.galdedorConfigurations.configuration.panicButtonProfiles.GroupBy(c => c.name).Select(g => g.First());
 
@@ -209,6 +210,7 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
                 {
                     triggeredId = key.GetValue("MachineId").ToString();
                 }
+                key?.Close();
 
                 log.Info("[MainForm][hook_KeyPressed] - triggerdId : " + triggeredId);
                 if (!string.IsNullOrEmpty(triggeredId))

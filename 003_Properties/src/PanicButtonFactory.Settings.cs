@@ -12,7 +12,6 @@ internal sealed partial class PanicButtonFactory
     private const string PANIC_BUTTON_USB_ENABLED = "PanicButtonUsbEnabled";
     private const string PANIC_BUTTON_SHOW_CONNECTION = "PanicButtonShowConnection";
     private const string PANIC_BUTTON_CUSTOM_SYSTEM_VARIABLE = "PanicButtonCustomSystemVariable";
-    private const string PANIC_BUTTON_CUSTOM_SYSTEM_VARIABLE_NAME = "PanicButtonCustomSystemVariableName";
     private const string PANIC_BUTTON_CUSTOM_PARAMETERS = "PanicButtonCustomParameters";
     private const string PANIC_BUTTON_CONFIRM = "PanicButtonConfirm";
     private const string PANIC_BUTTON_2_CONFIRM = "PanicButton2Confirm";
@@ -37,7 +36,7 @@ internal sealed partial class PanicButtonFactory
     private const string PANIC_BUTTON_3_DEFAULT_HOTKEY_VALUE = "Ctrl+Alt+F3";
     private const string IPV4_ENABLED = "IPv4Enabled";
     private const string IPV6_ENABLED = "IPv6Enabled";
-    // Both the name of the logging level setting and its default.
+    private const string LOGGING_LEVEL = "LoggingLevel";
     private const string DEFAULT_LOGGING_LEVEL = "INFO";
     // The client name that the panic button reports to the alert server.
     private const string DesktopClientOnLockScreenText = "Galdedor Desktop Client";

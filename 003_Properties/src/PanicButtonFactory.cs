@@ -177,14 +177,11 @@ internal sealed partial class PanicButtonFactory
         {
             usbButtonEnabled = bool.Parse(PB1USBButtonEnabled);
         }
-        if (!(string.IsNullOrEmpty(ReadConfig(configSet.Tables[0], PANIC_BUTTON_SHOW_CONNECTION))))
+        bool usbButtonShowConnection = true;
+        string PB1USBButtonShowConnection = ReadConfig(configSet.Tables[0], PANIC_BUTTON_SHOW_CONNECTION);
+        if (!(string.IsNullOrEmpty(PB1USBButtonShowConnection)))
         {
-            bool.Parse(PB1USBButtonEnabled);
-        }
-        string pb1customSystemVarName = ReadConfig(configSet.Tables[0], PANIC_BUTTON_CUSTOM_SYSTEM_VARIABLE_NAME);
-        if (!(string.IsNullOrEmpty(pb1customSystemVarName)))
-        {
-            bool.Parse(pb1customSystemVarName);
+            usbButtonShowConnection = bool.Parse(PB1USBButtonShowConnection);
         }
         bool panicButtonConfirm = false;
         string pb1confirm = ReadConfig(configSet.Tables[0], PANIC_BUTTON_CONFIRM);
@@ -287,7 +284,7 @@ internal sealed partial class PanicButtonFactory
         }
 
         bool mLoggingEnabled = true;
-        string mLoggingLevel = ReadConfig(configSet.Tables[0], DEFAULT_LOGGING_LEVEL);
+        string mLoggingLevel = ReadConfig(configSet.Tables[0], LOGGING_LEVEL);
         mLoggingLevel = mLoggingLevel == null ? DEFAULT_LOGGING_LEVEL : mLoggingLevel;
 
 
@@ -300,9 +297,9 @@ internal sealed partial class PanicButtonFactory
         }
 
         PanicButton mPanicButton = new PanicButton();
-        mPanicButton.PanicButtonEnabled = usbButtonEnabled;
-        mPanicButton.PanicButtonUSBV2Enabled = buttonEnabled;
-        mPanicButton.PanicButtonUSBV2ShowConnection = true;
+        mPanicButton.PanicButtonEnabled = buttonEnabled;
+        mPanicButton.PanicButtonUSBV2Enabled = usbButtonEnabled;
+        mPanicButton.PanicButtonUSBV2ShowConnection = usbButtonShowConnection;
         mPanicButton.PanicButtonShowStatus = true;
         mPanicButton.PanicButtonUSBV2ShowStatus = true;
         mPanicButton.PanicButtonCustomParameters = customSystemVar;
@@ -414,11 +411,11 @@ internal sealed partial class PanicButtonFactory
 
     /// <summary>
     /// Returns the lock-screen HTTPS protocol setting from the local XML file. When that key is
-    /// absent it returns "SSL3"; an empty value is returned as is.
+    /// absent it returns the default HTTPS protocol; an empty value is returned as is.
     /// </summary>
     public static string GetStoredValue()
     {
-        string mHttpsProtocol3 = "SSL3";
+        string mHttpsProtocol3 = DEFAULT_HTTPS_PROTOCOL;
 
         DataSet configSet = GetConfiguration(GetBasePath());
         string mHttpsProtocol = ReadConfig(configSet.Tables[0], LOCKSCREEN_HTTPS_PROTOCOLS);
