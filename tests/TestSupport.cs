@@ -37,7 +37,7 @@ internal static class TestSupport
     /// </summary>
     internal static JObject InstallSample(Action<JObject> edit = null)
     {
-        JObject sample = JObject.Parse(File.ReadAllText(Path.Combine(Root, "003_Properties", "GaldedorDesktopConfiguration.json")));
+        JObject sample = JObject.Parse(File.ReadAllText(Path.Combine(Root, "JalraRo", "GaldedorDesktopConfiguration.json")));
         edit?.Invoke(sample);
         string path = GaldedorDesktopCommon.GetDesktopConfigurationPath();
         Directory.CreateDirectory(Path.GetDirectoryName(path));
