@@ -11,7 +11,7 @@ namespace CalmeTix
         /// Connects the USB button and records whether it is present, the state it reports (OK
         /// when it answers) and its details. A button that is present is reset to idle.
         /// </summary>
-        private void GaldeDorB_tryConnect()
+        private void usbButton_tryConnect()
         {
             mUsbButtonPresent = USBButton.connect();
             USBButtonStatus = (UsbButtonState)USBButton.getStatus();
@@ -46,7 +46,7 @@ namespace CalmeTix
                         messageBoxTimer.Interval = 1;
                         messageBoxTimer.Enabled = true;
                     }
-                    GaldeDorB_tryConnect();
+                    usbButton_tryConnect();
                 }
                 else
                 {

@@ -81,7 +81,7 @@ namespace CalmeTix
                     mUsbButtonInitAttempted = true;
                     try
                     {
-                        GaldeDorB_tryConnect();
+                        usbButton_tryConnect();
                     }
                     catch (Exception e)
                     {
