@@ -41,7 +41,7 @@ namespace CalmeTix
                     if (mUsbButtonPresent && PanicButtonObject.mMessageMonitor.IsUSBButtonReportErrors)
                     {
                         log.Info("USB button lost.");
-                        USBmessageboxtimer = UsbRecoveryPhase.USBBUTTON_IDLE_ERROR;
+                        USBMessagePhase = UsbRecoveryPhase.USBBUTTON_IDLE_ERROR;
                         usbButton_displayMessages();
                         messageBoxTimer.Interval = 1;
                         messageBoxTimer.Enabled = true;
@@ -73,11 +73,11 @@ namespace CalmeTix
         private void messageBoxTimer_Tick(object sender, EventArgs e)
         {
             messageBoxTimer.Enabled = false;
-            if (USBmessageboxtimer == UsbRecoveryPhase.USBBUTTON_ACTIVATED)
+            if (USBMessagePhase == UsbRecoveryPhase.USBBUTTON_ACTIVATED)
             {
                 usbButton_displayMessages();
             }
-            USBmessageboxtimer = UsbRecoveryPhase.USBBUTTON_NONE;
+            USBMessagePhase = UsbRecoveryPhase.USBBUTTON_NONE;
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace CalmeTix
             {
                 return;
             }
-            switch (USBmessageboxtimer)
+            switch (USBMessagePhase)
             {
                 case UsbRecoveryPhase.USBBUTTON_IDLE_ERROR:
                     new GaldedorTaskbarNotifier(1).Show(SharedResource.usbButtonLostMessage);

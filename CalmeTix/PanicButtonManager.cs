@@ -34,7 +34,7 @@ namespace CalmeTix
         public bool mUsbButtonInitAttempted = false;
         private Timer messageBoxTimer = null;
         enum UsbRecoveryPhase { USBBUTTON_NONE = 0, USBBUTTON_IDLE_ERROR = 1, USBBUTTON_ACTIVATED = 3, USBBUTTON_SENDING = 4, USBBUTTON_COOLDOWN = 5 };
-        private UsbRecoveryPhase USBmessageboxtimer;
+        private UsbRecoveryPhase USBMessagePhase;
         public bool mAppInErrorState = false;
         private bool mIsPanicRunningOnTerminalServer = false;
         private bool mIsPanicRunningOnCitrixServer = false;
@@ -75,7 +75,7 @@ namespace CalmeTix
                     messageBoxTimer.Tick += messageBoxTimer_Tick;
                     messageBoxTimer.Enabled = false;
                     messageBoxTimer.Interval = 15000;
-                    USBmessageboxtimer = UsbRecoveryPhase.USBBUTTON_NONE;
+                    USBMessagePhase = UsbRecoveryPhase.USBBUTTON_NONE;
                     // This is set before connecting so that a failed connection still counts as an
                     // attempt.
                     mUsbButtonInitAttempted = true;
@@ -142,8 +142,7 @@ namespace CalmeTix
                 {
                     if (viaString.Contains("USBV2_Button_Activate"))
                     {
-                        UsbRecoveryPhase virtualEnumValue = UsbRecoveryPhase.USBBUTTON_SENDING;
-                        USBmessageboxtimer = virtualEnumValue;
+                        USBMessagePhase = UsbRecoveryPhase.USBBUTTON_SENDING;
                         usbButton_displayMessages();
                         // An interval of 1 ms makes the message timer tick almost at once, so the
                         // button's status moves on straight after the message is shown.
@@ -276,7 +275,7 @@ namespace CalmeTix
                     // USB button.
                     if (!ActivateDefaultPreset(galdedorRestClient.PanicButtonPresetAlert) && PanicButtonObject.PanicButtonUSBV2Enabled)
                     {
-                        USBmessageboxtimer = UsbRecoveryPhase.USBBUTTON_SENDING;
+                        USBMessagePhase = UsbRecoveryPhase.USBBUTTON_SENDING;
                         usbButton_displayMessages();
                         messageBoxTimer.Interval = 1;
                         messageBoxTimer.Enabled = true;
@@ -302,8 +301,7 @@ namespace CalmeTix
                             // After a successful send the hardware button is reset, and its status
                             // message is shown after the usual 15 s.
                             usbButton_reset();
-                            UsbRecoveryPhase virtualEnumValue = UsbRecoveryPhase.USBBUTTON_ACTIVATED;
-                            USBmessageboxtimer = virtualEnumValue;
+                            USBMessagePhase = UsbRecoveryPhase.USBBUTTON_ACTIVATED;
                             messageBoxTimer.Interval = 15000;
                             messageBoxTimer.Enabled = true;
                         }
@@ -337,7 +335,7 @@ namespace CalmeTix
                 }
                 if ((viaString.Contains("USBV2_Button_Activate")) && (PanicButtonObject.PanicButtonUSBV2Enabled) && (mUsbButtonPresent) && (PanicButtonObject.PanicButtonUSBV2ShowStatus))    //USB Code
                 {
-                    USBmessageboxtimer = UsbRecoveryPhase.USBBUTTON_SENDING;
+                    USBMessagePhase = UsbRecoveryPhase.USBBUTTON_SENDING;
                     usbButton_displayMessages();
                     messageBoxTimer.Interval = 15000;
                     messageBoxTimer.Enabled = true;
