@@ -66,7 +66,7 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
         }
     }
 
-    private void this_Load2(object sender, System.EventArgs e)
+    private void MainForm_Load(object sender, System.EventArgs e)
     {
         try
         {
@@ -306,7 +306,7 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
         this.Name = "MainForm";
         this.Text = "JalraRo";
         this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-        this.Load += new System.EventHandler(this.this_Load2);
+        this.Load += new System.EventHandler(this.MainForm_Load);
         this.ResumeLayout(false);
 
     }
