@@ -215,7 +215,7 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
                 log.Info("[MainForm][hook_KeyPressed] - triggerdId : " + triggeredId);
                 if (!string.IsNullOrEmpty(triggeredId))
                 {
-                    DeleteShortcut(triggeredId);
+                    RecordTrigger(triggeredId);
                 }
 
                 if (profileSectionType == "Panic Form")
@@ -248,7 +248,7 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
 
 
 
-    private static void DeleteShortcut(string triggeredId)
+    private static void RecordTrigger(string triggeredId)
     {
         RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Galdedor\GaldedorDesktop", true);
 
@@ -263,10 +263,10 @@ public sealed class PanicButtonForm : System.Windows.Forms.Form
             key.SetValue("TriggerDate", DateTime.Now);
         }
         catch { }
-        DeleteRegistryKey(key);
+        CloseRegistryKey(key);
     }
 
-    private static void DeleteRegistryKey(RegistryKey key)
+    private static void CloseRegistryKey(RegistryKey key)
     {
         try
         {
