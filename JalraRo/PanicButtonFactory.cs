@@ -415,12 +415,10 @@ internal sealed partial class PanicButtonFactory
     /// </summary>
     public static string GetStoredValue()
     {
-        string mHttpsProtocol3 = DEFAULT_HTTPS_PROTOCOL;
-
         DataSet configSet = GetConfiguration(GetBasePath());
         string mHttpsProtocol = ReadConfig(configSet.Tables[0], LOCKSCREEN_HTTPS_PROTOCOLS);
 
-        mHttpsProtocol = mHttpsProtocol == null ? mHttpsProtocol3: mHttpsProtocol;
+        mHttpsProtocol = mHttpsProtocol == null ? DEFAULT_HTTPS_PROTOCOL : mHttpsProtocol;
 
         return mHttpsProtocol;
     }
