@@ -527,7 +527,7 @@ namespace CalmeTix
             StringBuilder sb = new StringBuilder(pInputString.Length);
             foreach (char ch in pInputString)
             {
-                if ((int)ch >= 32)
+                if (ch >= 32)
                     sb.Append(ch);
             }
             return sb.ToString();
