@@ -311,15 +311,15 @@ namespace CalmeTix
             }
             catch (Exception pe)
             {
-                GaldedorDesktopErrors adp;
+                GaldedorDesktopErrors desktopError;
                 // The HTTP status is read from the exception text. Only 401 and 403 get their own
                 // error codes, and everything else maps to Panic0.
                 if (pe.Message.Contains("(401)"))
-                    adp = GaldedorDesktopErrors.Panic1;
+                    desktopError = GaldedorDesktopErrors.Panic1;
                 else if (pe.Message.Contains("(403)"))
-                    adp = GaldedorDesktopErrors.Panic2;
+                    desktopError = GaldedorDesktopErrors.Panic2;
                 else
-                    adp = GaldedorDesktopErrors.Panic0;
+                    desktopError = GaldedorDesktopErrors.Panic0;
                 GaldedorDesktopCommon.galdedorConfigurations.configuration.LastTimePanicButtonActivated = DateTime.Now;// Set cool down time
 
                 if (PanicButtonObject.PanicButtonShowStatus)
@@ -328,7 +328,7 @@ namespace CalmeTix
                     // For 401 and 403 the user sees the error code and description instead of the
                     // raw exception text.
                     if (pe.Message.Contains("(401)") || pe.Message.Contains("(403)"))
-                        tn.Show(SharedResource.unableToActivateMessageButton + " Error: " + adp.ErrorCode + " - Description: " + adp.ClientErrorText);
+                        tn.Show(SharedResource.unableToActivateMessageButton + " Error: " + desktopError.ErrorCode + " - Description: " + desktopError.ClientErrorText);
                     else
                         tn.Show(SharedResource.unableToActivateMessageButton + " Error: " + pe.Message);
                         
@@ -340,8 +340,8 @@ namespace CalmeTix
                     messageBoxTimer.Interval = 15000;
                     messageBoxTimer.Enabled = true;
                 }
-                log.Error(adp.ErrorCode + " : " + adp.ClientErrorText + " : " + pe.Message + pe.StackTrace);
-                LastError = adp.ErrorCode + " Error occurred at " + GaldedorDesktopCommon.ConvertToUnixTime(DateTime.UtcNow, false);
+                log.Error(desktopError.ErrorCode + " : " + desktopError.ClientErrorText + " : " + pe.Message + pe.StackTrace);
+                LastError = desktopError.ErrorCode + " Error occurred at " + GaldedorDesktopCommon.ConvertToUnixTime(DateTime.UtcNow, false);
             }
         }
 
