@@ -170,7 +170,7 @@ namespace VALVINOR.AutoScaling
         /// <returns>
         /// True if a scroll bar is shown, false otherwise.
         /// </returns>
-        private bool CanFitInTextControl()
+        private bool IsScrollBarShown()
         {
             // Size includes borders and any scroll bar, while ClientRectangle excludes them.
             Rectangle rect = ClientRectangle;
@@ -192,7 +192,7 @@ namespace VALVINOR.AutoScaling
         private bool DoesScaledFontFit()
         {
             // PASS 1: Check if it fits in the text control!
-            if (CanFitInTextControl())
+            if (IsScrollBarShown())
                 return false;
 
             // If this isn't a multi-line, check that also

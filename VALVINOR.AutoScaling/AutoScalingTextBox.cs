@@ -51,9 +51,8 @@ namespace VALVINOR.AutoScaling
 
                 // Using the current scaled value, determine if it works
                 Scale_ToPointSize(step);
-                // Here DoesScaledFontFit returns true when the text does NOT fit, so the loop
-                // stops at the first overflowing size in 4, 9, 14, ...
-                if (DoesScaledFontFit())
+                // The loop stops at the first overflowing size in 4, 9, 14, ...
+                if (DoesScaledFontOverflow())
                 {
                     Console.WriteLine("And it fits at step: " + step);
                     break;
@@ -64,7 +63,7 @@ namespace VALVINOR.AutoScaling
             }
 
             // Scale DOWN until we can fit in the text control
-            while ((step > 4) && DoesScaledFontFit())
+            while ((step > 4) && DoesScaledFontOverflow())
             {
                 // Using the current scaled value, determine if it works
                 Scale_ToPointSize(step);
@@ -86,7 +85,7 @@ namespace VALVINOR.AutoScaling
         /// <returns>
         /// True if a scroll bar is shown, false otherwise.
         /// </returns>
-        private bool CanFitInTextControl()
+        private bool IsScrollBarShown()
         {
             var rect = ClientRectangle;
             // True when the gap between outer and client width is at least a scroll bar width.
@@ -102,7 +101,7 @@ namespace VALVINOR.AutoScaling
         /// <returns>
         /// True if it does not fit, false otherwise.
         /// </returns>
-        private bool DoesScaledFontFit()
+        private bool DoesScaledFontOverflow()
         {
             // A TextBox holds one font for all its text, so the control Font is measured.
             Size measured;
@@ -113,7 +112,7 @@ namespace VALVINOR.AutoScaling
             }
 
             // A shown scroll bar counts as overflow for both single-line and multi-line boxes.
-            if (CanFitInTextControl())
+            if (IsScrollBarShown())
             {
                 Console.WriteLine("Width of Scrollbar too great");
                 return true;
